@@ -1,5 +1,5 @@
-// Stand-in for the Unity 4 engine, not rebuilt: what src/ and stubs/ call. Nothing is drawn or heard;
-// sounds are told through Debug.Log. The host registers levels, sets touches and runs frames.
+// Stand-in for the Unity 4 engine, not rebuilt: what src/ and stubs/ call, run by a host. Nothing is
+// drawn or heard; sounds are told through Debug.Log.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -308,7 +308,7 @@ public static class Application
     // Loaded at the end of the frame, as in the engine.
     public static void LoadLevel(int index) => s_loading = index;
 
-    // The host's call: one frame.
+    // The host runs each frame.
     public static void RunFrame(float deltaTime)
     {
         if (s_loading >= 0)

@@ -17,7 +17,7 @@ public class JobTests
 
     private string Log => m_log.ToString();
 
-    // The title shows only at a process's first launch, so Job01 runs first; one class runs one test at a time.
+    // The title shows only at a process's first launch: Job01 runs first.
     public class ByName : ITestCaseOrderer
     {
         public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> cases) where T : ITestCase => cases.OrderBy(c => c.TestMethod.Method.Name);
@@ -85,7 +85,7 @@ public class JobTests
         Assert.True(Host.LaneOf(player) == -1 && player.transform.localRotation.eulerAngles.z > 30.0f);
         Host.Steer(true);
         Host.Frames(20);
-        Assert.Equal(-1, Host.LaneOf(player));
+        Assert.InRange(player.transform.position.x, -1.8f, -1.7f);
         Assert.Single(Log.Split('\n'), l => l.Contains("plays Move"));
     }
 
@@ -128,12 +128,12 @@ public class JobTests
     {
         Character player = Play();
         player.m_currentScore = 120;
-        PlayerPrefs.SetInt("OldScore", 150);
+        PlayerPrefs.SetInt("OldScore", 100);
         Crash();
-        Assert.Equal(150, PlayerPrefs.GetInt("OldScore", 0));
+        Assert.Equal(120, PlayerPrefs.GetInt("OldScore", 0));
         Assert.Equal(0.3f, GameObject.Find("BackgroundSound").audio.volume);
         Assert.False(player.m_tapBtns[1].enabled);
-        Assert.Contains("Main Camera plays Death\n[Play Games] ReportScore 150 to LEADERBOARD_ID", Log);
+        Assert.Contains("Main Camera plays Death\n[Play Games] ReportScore 120 to LEADERBOARD_ID", Log);
         Assert.EndsWith("Reached 50\nAppboy event: Reached 50\nReached 100\nAppboy event: Reached 100\n", Log);
         float z = player.m_obsCreator.m_parent.position.z;
         Host.Frames(30);
