@@ -240,27 +240,27 @@ public class Character : MonoBehaviour
     {
         float screenCoefficientW = Screen.width / 640.0f;
 
-        int innerRad = (int)Mathf.Ceil(180.0f * screenCoefficientW);
-        int outerRad = (int)Mathf.Ceil(150.0f * screenCoefficientW);
+        int bigSize = (int)Mathf.Ceil(180.0f * screenCoefficientW);
+        int smallSize = (int)Mathf.Ceil(150.0f * screenCoefficientW);
         for (int i = 0; i < m_tapBtns.Length; ++i)
         {
             Rect pxInset = m_tapBtns[i].pixelInset;
 
-            if (m_tapBtns[i].pixelInset.width > outerRad)
+            if (m_tapBtns[i].pixelInset.width > smallSize)
             {
-                pxInset.height = outerRad;
-                pxInset.width = outerRad;
+                pxInset.height = smallSize;
+                pxInset.width = smallSize;
 
-                pxInset.y = -outerRad / 2;
-                pxInset.x = -outerRad / 2;
+                pxInset.y = -smallSize / 2;
+                pxInset.x = -smallSize / 2;
             }
             else
             {
-                pxInset.height = innerRad;
-                pxInset.width = innerRad;
+                pxInset.height = bigSize;
+                pxInset.width = bigSize;
 
-                pxInset.y = -innerRad / 2;
-                pxInset.x = -innerRad / 2;
+                pxInset.y = -bigSize / 2;
+                pxInset.x = -bigSize / 2;
             }
 
             m_tapBtns[i].pixelInset = pxInset;
